@@ -1,11 +1,9 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 
 namespace TorroTro.DownloadUpdates {
     /// <summary>
     /// Defines an implemented class's responsibility to interact with an API or the Windows library to complete a download
     /// </summary>
-    [ExcludeFromCodeCoverage]
     internal interface IDownloadWrapper: IDisposable {
         /// <summary>
         /// Downloads the specified download settings.

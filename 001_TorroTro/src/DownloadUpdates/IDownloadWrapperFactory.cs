@@ -1,11 +1,9 @@
-using System.Diagnostics.CodeAnalysis;
 
 namespace TorroTro.DownloadUpdates {
     /// <summary>
     /// Defines an implemented class's responsibility to provide a way to create wrappers for use when
     /// downloading.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     internal interface IDownloadWrapperFactory {
         /// <summary>
         /// Creates the download wrapper.
