@@ -146,10 +146,16 @@ namespace TorroTro.Tests {
 
             await _updater.InstallUpdateAsync(new DownloadResult(installer, Sha1(System.IO.File.ReadAllBytes(installer))), InstallOptions.Quiet);
 
-            for (int i = 0; i < 100 && !System.IO.File.Exists(log); i++) {
+            string text = string.Empty;
+            for (int i = 0; i < 100 && !text.EndsWith(Environment.NewLine); i++) {
                 await Task.Delay(100);
+                try {
+                    text = System.IO.File.ReadAllText(log);
+                }
+                catch (IOException) {
+                }
             }
-            Assert.Equal("Installed with arguments: " + InstallOptions.Quiet, System.IO.File.ReadAllText(log).Trim());
+            Assert.Equal("Installed with arguments: " + InstallOptions.Quiet + Environment.NewLine, text);
         }
 
         [Fact]
@@ -172,7 +178,7 @@ namespace TorroTro.Tests {
         }
 
         private Uri MakeFifo() {
-            Process.Start("mkfifo", _source).WaitForExit();
+            Process.Start("mkfifo", "\"" + _source + "\"").WaitForExit();
             return new Uri(_source);
         }
 
@@ -206,7 +212,7 @@ namespace TorroTro.Tests {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private string _downloads => Path.Combine(_folder, "downloads");
         private string _catalogue => Path.Combine(_folder, "catalogue.txt");
-        private string _source => Path.Combine(_folder, "source.exe");
+        private string _source => Path.Combine(_folder, "new version.exe");
         private readonly UpdateServer.UpdateServer _server;
         private readonly Updater _updater;
         private readonly TaskCompletionSource<DownloadResult> _completed = new TaskCompletionSource<DownloadResult>();
