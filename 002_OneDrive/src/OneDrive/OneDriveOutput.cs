@@ -13,6 +13,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Interop;
 
+using OutputUtils;
+
 using TechSmith.ExtensibilityFramework;
 using TechSmith.ExtensibilityFramework.Plugins;
 using TechSmith.ExtensibilityFramework.Plugins.Output;
