@@ -32,8 +32,8 @@ namespace OneDrive.Import
         public OneDriveImport(TechSmithPlugin plugin, IAppContextProvider appContextProvider, string moduleId) : base(
             plugin, appContextProvider, moduleId)
         {
-            PreferencesManager.Initialize(SettingsDirectory);
-            TokenCacheHelper.SetCachePath(SettingsDirectory);
+            // OneDrivePlugin builds the output first, which has already pointed the preferences and
+            // the token cache at the same settings folder.
             _authManager = new AuthenticationManager(PluginContext);
         }
 
