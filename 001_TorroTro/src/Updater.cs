@@ -227,6 +227,7 @@ namespace TorroTro {
             if (DownloadWrapper != null) {
                 DownloadWrapper.DownloadFinished -= HandleDownloadFinishedAsync;
                 DownloadWrapper.DownloadErrorOccurred -= HandleDownloadError;
+                DownloadWrapper.Dispose();
                 DownloadWrapper = null;
             }
         }
