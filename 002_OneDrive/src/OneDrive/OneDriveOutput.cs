@@ -159,15 +159,19 @@ namespace OneDrive
                 // Since we don't let the user choose the type of output, take the first valid extension
                 string ext = file.Format.GetExtensions().FirstOrDefault();
                 // An empty name, such as one cleared in the dialog, is replaced by a default
-                // before the existence check.
+                // before each existence check.
                 if (string.IsNullOrEmpty(uploadFileName))
                     uploadFileName = TechSmith.WPF.Properties.Resources.DefaultEmptyFileName;
                 // The check uses the name with its extension while the dialog edits it without;
                 // each failed check reopens the dialog, and cancelling there ends the output as
                 // cancelled.
                 while ( ! await uploadVerifier.EnsureUploadFileNameDoesNotExistAsync(uploadFileName + ext) )
+                {
                     if (!ShowUploadSettingsDialog(true, ref uploadFileName))
                         return CancelledResult;
+                    if (string.IsNullOrEmpty(uploadFileName))
+                        uploadFileName = TechSmith.WPF.Properties.Resources.DefaultEmptyFileName;
+                }
 
                 if (!await uploadVerifier.EnsureUploadFolderExistsAsync())
                     return CancelledResult;

@@ -1,6 +1,6 @@
 /*
  * Helpers for the sign-in browser window and for naming uploads: one passes an option to the
- * native InternetSetOption call for a window, one sets each navigated WebBrowser's COM browser to
+ * native InternetSetOption call for the whole process, one sets each navigated WebBrowser's COM browser to
  * silent, and one turns a local path into the name offered for upload.
  */
 using System;
@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Interop;
 using System.Windows.Navigation;
 
 namespace OutputUtils
@@ -19,12 +18,13 @@ namespace OutputUtils
         public static void SuppressCookiePersistence(Window window)
         {
             // The native call needs a pointer and a size, so the int is copied into unmanaged
-            // memory and freed right after the call returns.
+            // memory and freed right after the call returns. The option is process-wide, so it
+            // takes a null internet handle rather than the window's.
             var suppressCookiePersist = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Int32)));
             Marshal.StructureToPtr(3, suppressCookiePersist, true);
             const int internetOptionSuppressBehavior = 81;
             int dwSize = Marshal.SizeOf(typeof(Int32));
-            NativeMethods.InternetSetOption(new WindowInteropHelper(window).Handle, internetOptionSuppressBehavior,
+            NativeMethods.InternetSetOption(IntPtr.Zero, internetOptionSuppressBehavior,
                 suppressCookiePersist, dwSize);
             Marshal.FreeCoTaskMem(suppressCookiePersist);
         }
