@@ -127,9 +127,7 @@ namespace TorroTro {
                 CleanupDownloadApi();
                 return;
             }
-            var replyTemp = new DownloadResult(_downloadFileName, _fileHashCode);
-            var dce = new DownloadCompletedArgs() { Result = replyTemp };
-            OnDownloadCompleted(dce);
+            OnDownloadCompleted(new DownloadCompletedArgs() { Result = new DownloadResult(_downloadFileName, _fileHashCode) });
             CleanupDownloadApi();
         }
 
@@ -178,9 +176,7 @@ namespace TorroTro {
                 _downloadFileName = GetDownloadFileName(downloadName, downloadOptions.DownloadLocation, updateResponse.DownloadLink.AbsoluteUri);
 
                 if (await HasFileBeenDownloadedAsync(_downloadFileName, _fileHashCode)) {
-                    var replyTemp = new DownloadResult(_downloadFileName, _fileHashCode);
-                    var dce = new DownloadCompletedArgs() { Result = replyTemp };
-                    OnDownloadCompleted(dce);
+                    OnDownloadCompleted(new DownloadCompletedArgs() { Result = new DownloadResult(_downloadFileName, _fileHashCode) });
                     CleanupDownloadApi();
                     return false;
                 }
@@ -233,8 +229,7 @@ namespace TorroTro {
         }
 
         internal string GetDownloadName(string productName, Version nextVersion) {
-            string majorVersion = nextVersion.Major.ToString();
-            return productName + majorVersion + _updateString;
+            return productName + nextVersion.Major + _updateString;
         }
 
         internal string GetDownloadFileName(string downloadName, string folder, string url) {

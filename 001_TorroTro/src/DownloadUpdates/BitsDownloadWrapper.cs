@@ -61,8 +61,7 @@ namespace TorroTro.DownloadUpdates {
                 }
             }
 
-            isPaused = Manager.DownloadFile(downloadSettings, downloadProgress);
-            return isPaused;
+            return Manager.DownloadFile(downloadSettings, downloadProgress);
         }
 
         /// <summary>
@@ -83,8 +82,7 @@ namespace TorroTro.DownloadUpdates {
         internal void HandleDownloadStateChanged(object sender, DownloadStateArgs args) {
             switch (args.State) {
                 case DownloadState.ERROR:
-                    var reply = new DownloadErrorArgs(Manager.GetDownloadError());
-                    OnDownloadError(reply);
+                    OnDownloadError(new DownloadErrorArgs(Manager.GetDownloadError()));
                     break;
                 case DownloadState.COMPLETE:
                     OnDownloadFinished();
