@@ -140,7 +140,7 @@ namespace OneDrive
         {
             // Files over 10,737,418,240 bytes fail before any sign-in or network call.
             var file = files.First();
-            if (file.FileSize > _oneTerabyte)
+            if (file.FileSize > _maxFileSize)
                 return FailedResult(Properties.Resources.ErrorFileToLarge);
             
             try
@@ -206,6 +206,6 @@ namespace OneDrive
         }
 
         private readonly AuthenticationManager _authManager;
-        private const long _oneTerabyte = 10737418240;
+        private const long _maxFileSize = 10737418240;
     }
 }
